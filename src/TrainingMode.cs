@@ -1,0 +1,5 @@
+using UnityEngine;
+
+public enum TrainingMode {
+    Idle, NormalAttack, HeavyAttack, JumpHeavyAttack   
+}
