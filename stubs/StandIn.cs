@@ -77,6 +77,7 @@ namespace UnityEngine
             Touching.Clear();
             Gizmos.Drawn.Clear();
             Time.timeScale = 1;
+            _clock = 0;
             Input.Pressed = false;
         }
 

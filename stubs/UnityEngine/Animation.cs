@@ -43,7 +43,6 @@ namespace UnityEngine
         private string _state = "";
         private AnimationClip _clip;
         private float _time;
-        private int _entries;
 
         public static int StringToHash(string name) => name.GetHashCode();
 
@@ -62,7 +61,6 @@ namespace UnityEngine
         private void Enter((string State, AnimationClip Clip) state)
         {
             (_state, _clip, _time) = (state.State, state.Clip, 0);
-            _entries++;
         }
 
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) =>
@@ -71,17 +69,16 @@ namespace UnityEngine
         public AnimatorClipInfo[] GetCurrentAnimatorClipInfo(int layerIndex) =>
             _clip ? new[] { new AnimatorClipInfo { clip = _clip } } : new AnimatorClipInfo[0];
 
-        // an event is sent once when the time passes it; one that changes the state ends the old clip
+        // an event is sent once, when the time passes it
         internal void Step()
         {
             if (!_clip) return;
-            var (clip, entries, from) = (_clip, _entries, _time);
+            var (clip, from) = (_clip, _time);
             _time += Time.deltaTime * speed;
             var ended = _time >= clip.length;
             foreach (var animationEvent in clip.events.Where(e => e.time >= from && (ended || e.time < _time)).OrderBy(e => e.time))
             {
                 gameObject.SendMessage(animationEvent.functionName);
-                if (entries != _entries) return;
             }
             if (ended) (_state, _clip) = ("", null);
         }

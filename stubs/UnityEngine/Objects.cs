@@ -27,7 +27,7 @@ namespace UnityEngine
         public static void Destroy(Object obj) => StandIn.Destroying.Add((GameObject)obj);
 
         public static T FindAnyObjectByType<T>() where T : Object =>
-            StandIn.Live().SelectMany(o => o.Components).OfType<T>().FirstOrDefault();
+            StandIn.Live().Where(o => o.activeInHierarchy).SelectMany(o => o.Components).OfType<T>().FirstOrDefault();
     }
 
     public class GameObject : Object
