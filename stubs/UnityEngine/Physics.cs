@@ -8,9 +8,7 @@ namespace UnityEngine
 {
     public enum QueryTriggerInteraction
     {
-        UseGlobal,
-        Ignore,
-        Collide
+        Ignore
     }
 
     public struct Ray
