@@ -115,7 +115,7 @@ namespace UnityEngine
                 behaviour.Started = true;
                 Send(behaviour, "Start");
             }
-            foreach (var behaviour in Running<MonoBehaviour>().Where(b => b.Started && b.enabled && b.gameObject.activeInHierarchy))
+            foreach (var behaviour in Running<MonoBehaviour>().Where(b => b.Started))
             {
                 Send(behaviour, message);
             }

@@ -10,6 +10,14 @@ public class CombatTests : SceneTest
     private static bool InState(EnemyController enemy, string state) =>
         enemy.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName(state);
 
+    // the arena with one enemy, after some frames
+    private static (Arena, EnemyController) OneEnemy(int frames)
+    {
+        var arena = new Arena(1);
+        Frames(frames);
+        return (arena, arena.EnemiesManager.EnemyControllers[0]);
+    }
+
     [Fact]
     public void WavesComeAndTheLastOneClearedWins()
     {
@@ -98,9 +106,7 @@ public class CombatTests : SceneTest
     [Fact]
     public void AttackClipEventsPlaySoundsAndHitThePlayer()
     {
-        var arena = new Arena(1);
-        Frames(5);
-        var enemy = arena.EnemiesManager.EnemyControllers[0];
+        var (arena, enemy) = OneEnemy(5);
         var attributes = enemy.GetComponent<EnemyAttributes>();
         enemy.NormalAttack();
         Assert.Equal(State.Attack, enemy.CurrentState);
@@ -158,9 +164,7 @@ public class CombatTests : SceneTest
     [Fact]
     public void HitsStaggerAndDamageUntilDeath()
     {
-        var arena = new Arena(1);
-        Frames(1);
-        var enemy = arena.EnemiesManager.EnemyControllers[0];
+        var (_, enemy) = OneEnemy(1);
         var attributes = enemy.GetComponent<EnemyAttributes>();
         var animator = enemy.GetComponent<Animator>();
         var diedWith = (GameObject)null;
@@ -189,9 +193,7 @@ public class CombatTests : SceneTest
     [Fact]
     public void HitRulesForAntiInterruptBulletTimeInvulnerableAndDeath()
     {
-        var arena = new Arena(1);
-        Frames(1);
-        var enemy = arena.EnemiesManager.EnemyControllers[0];
+        var (_, enemy) = OneEnemy(1);
         var attributes = enemy.GetComponent<EnemyAttributes>();
 
         // not beating the attack's anti-interrupt level: damage, no reaction
@@ -222,9 +224,7 @@ public class CombatTests : SceneTest
     [Fact]
     public void JumpAttackClosesInOnWhereThePlayerStood()
     {
-        var arena = new Arena(1);
-        Frames(5);
-        var enemy = arena.EnemiesManager.EnemyControllers[0];
+        var (arena, enemy) = OneEnemy(5);
         float Gap() => new Vector2(enemy.transform.position.x, enemy.transform.position.z).magnitude;
         var start = Gap();
         enemy.HeavyJumpAttack();
@@ -248,9 +248,7 @@ public class CombatTests : SceneTest
     [Fact]
     public void HealthBarFollowsAndDamageNumbersFadeBackToThePool()
     {
-        var arena = new Arena(1);
-        Frames(1);
-        var enemy = arena.EnemiesManager.EnemyControllers[0];
+        var (_, enemy) = OneEnemy(1);
         var ui = enemy.GetComponent<EnemyUIController>();
         var fill = Object.FindAnyObjectByType<Image>();
         Assert.Equal(Camera.main.WorldToScreenPoint(ui.HealthBarPosition.position), fill.transform.parent.position);
@@ -279,9 +277,7 @@ public class CombatTests : SceneTest
     [Fact]
     public void ThreatIndicatorShowsOffScreenFacingTheEnemyInItsStateColour()
     {
-        var arena = new Arena(1);
-        Frames(1);
-        var enemy = arena.EnemiesManager.EnemyControllers[0];
+        var (_, enemy) = OneEnemy(1);
         Assert.Null(Object.FindAnyObjectByType<OffScreenThreatIndicator>());
 
         enemy.transform.position = new Vector3(3, 1, -20);
@@ -325,9 +321,7 @@ public class CombatTests : SceneTest
     [Fact]
     public void SelectedEnemyDrawsItsDetectionSpheres()
     {
-        var arena = new Arena(1);
-        Frames(1);
-        var enemy = arena.EnemiesManager.EnemyControllers[0];
+        var (_, enemy) = OneEnemy(1);
         var at = enemy.transform.position + enemy.transform.rotation * enemy.AttackDetectionPosition;
         enemy.ShowAttackDetectionOnDrawGizmosSelected = true;
         enemy.gameObject.SendMessage("OnDrawGizmosSelected");
