@@ -161,11 +161,11 @@ public class EnemiesManager : MonoBehaviour
                 GameObject.FindWithTag("Player").GetComponent<PlayerHUDController>()?.SendNotice("More Enemies Incoming");
 
                 float randomX = Random.Range(
-                        EnemySpawnRangeMarker1.transform.position.x,
-                        EnemySpawnRangeMarker2.transform.position.x);
+                        EnemySpawnRangeMarker1.position.x,
+                        EnemySpawnRangeMarker2.position.x);
                 float randomZ = Random.Range(
-                        EnemySpawnRangeMarker1.transform.position.z,
-                        EnemySpawnRangeMarker2.transform.position.z);
+                        EnemySpawnRangeMarker1.position.z,
+                        EnemySpawnRangeMarker2.position.z);
 
                 GameObject newEnemy = Instantiate(EnemyObjectPrefab, new Vector3(randomX, 0f, randomZ), transform.rotation);
                 EnemyController newEnemyController = newEnemy.GetComponent<EnemyController>();

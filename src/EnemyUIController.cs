@@ -32,11 +32,10 @@ public class EnemyUIController : MonoBehaviour
         _offScreenThreatIndicatorsPool = FindAnyObjectByType<OffScreenThreatIndicatorsPool>();
 
         // get ui components
-        _healthBarObject = _enemyHealthBarPool.GetComponent<EnemyHealthBarPool>().Pool.Get();
+        _healthBarObject = _enemyHealthBarPool.Pool.Get();
         _healthBar = _healthBarObject.transform.Find(HealthFillName).gameObject.GetComponent<Image>();
 
-        _offScreenThreatIndicatorObject = _offScreenThreatIndicatorsPool.GetComponent<OffScreenThreatIndicatorsPool>()
-            .Pool.Get();
+        _offScreenThreatIndicatorObject = _offScreenThreatIndicatorsPool.Pool.Get();
         _offScreenThreatIndicator = _offScreenThreatIndicatorObject.GetComponent<OffScreenThreatIndicator>();
         _offScreenThreatIndicator.UpdateState(false);
 
@@ -55,14 +54,13 @@ public class EnemyUIController : MonoBehaviour
     {
         // health bar follows enemy
         var healthBarPositionOnScreen =
-            Camera.main.WorldToScreenPoint(HealthBarPosition.transform.position);
+            Camera.main.WorldToScreenPoint(HealthBarPosition.position);
         if (_healthBarObject)
         {
             _healthBarObject.transform.position = healthBarPositionOnScreen;
         }
 
-        var damageIndicatorPositionOnScreen = Camera.main.WorldToScreenPoint(DamageIndicatorPosition.transform
-            .position);
+        var damageIndicatorPositionOnScreen = Camera.main.WorldToScreenPoint(DamageIndicatorPosition.position);
         foreach (var damageIndicatorObject in _damageIndicatorObjects)
         {
             damageIndicatorObject.GetComponent<DamageIndicator>().UpdateTargetPosition(damageIndicatorPositionOnScreen);
@@ -88,15 +86,14 @@ public class EnemyUIController : MonoBehaviour
 
     public void ReleaseHealthBar()
     {
-        _enemyHealthBarPool.GetComponent<EnemyHealthBarPool>().Pool.Release(_healthBarObject);
+        _enemyHealthBarPool.Pool.Release(_healthBarObject);
         _healthBarObject = null;
         _healthBar = null;
     }
 
     public void ReleaseOffScreenThreatIndicator()
     {
-        _offScreenThreatIndicatorsPool.GetComponent<OffScreenThreatIndicatorsPool>().Pool.Release(
-            _offScreenThreatIndicatorObject);
+        _offScreenThreatIndicatorsPool.Pool.Release(_offScreenThreatIndicatorObject);
         _offScreenThreatIndicatorObject = null;
         _offScreenThreatIndicator = null;
     }
@@ -123,7 +120,7 @@ public class EnemyUIController : MonoBehaviour
     {
         if (_offScreenThreatIndicatorObject)
         {
-            _offScreenThreatIndicatorObject?.SetActive(show);
+            _offScreenThreatIndicatorObject.SetActive(show);
         }
     }
 
@@ -131,7 +128,7 @@ public class EnemyUIController : MonoBehaviour
     {
         if (_offScreenThreatIndicator)
         {
-            _offScreenThreatIndicator?.UpdateState(attack);
+            _offScreenThreatIndicator.UpdateState(attack);
         }
     }
 }
