@@ -9,14 +9,13 @@ public struct AttackInfo {
     public bool GenerateAnger;
 
     public static AttackInfo AttackStatsToInfo(AttackStatsSO attackStats, GameObject attacker) {
-        AttackInfo info = new AttackInfo() {
+        return new AttackInfo() {
             Attacker = attacker,
             Damage = attackStats.Damage,
             Reaction = attackStats.Reaction,
             InterruptionLevel = attackStats.InterruptLevel,
             GenerateAnger = attackStats.GenerateAnger,
         };
-        return info;
     }
 }
 

@@ -66,8 +66,7 @@ public class DamageIndicator : MonoBehaviour
     }
 
     public void SetDamage(float damage) {
-        int dmg = Mathf.RoundToInt(damage);
-        _text.text = dmg.ToString();
+        _text.text = Mathf.RoundToInt(damage).ToString();
     }
 
     public void UpdateTargetPosition(Vector3 targetPosition) {

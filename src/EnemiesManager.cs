@@ -104,7 +104,7 @@ public class EnemiesManager : MonoBehaviour
                 }
             }
 
-            foreach (KeyValuePair<EnemyController, int> pair in scores.OrderByDescending(pair => pair.Value).ToDictionary(pair => pair.Key, pair => pair.Value)) {
+            foreach (KeyValuePair<EnemyController, int> pair in scores.OrderByDescending(pair => pair.Value)) {
                 if(_tokenPool <= 0) {
                     break;
                 }
