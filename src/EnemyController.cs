@@ -425,8 +425,8 @@ public class EnemyController : MonoBehaviour
             var selfXZ = new Vector2(transform.position.x, transform.position.z);
             var targetXZ = new Vector2(_airTracingTargetPosition.x, _airTracingTargetPosition.z);
 
-            var selfOCXZ = selfXZ - targetXZ; // vector form target to self
-            var offsetPositionXZ = targetXZ + selfOCXZ.normalized *
+            var targetToSelfXZ = selfXZ - targetXZ; // vector form target to self
+            var offsetPositionXZ = targetXZ + targetToSelfXZ.normalized *
                 (_target.GetComponent<CharacterController>().radius + GetComponent<CharacterController>().radius);
 
             var currentXZPosition = Vector2.SmoothDamp(selfXZ, offsetPositionXZ, ref _airTracingVelocity,
