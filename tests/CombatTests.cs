@@ -167,7 +167,7 @@ public class CombatTests : SceneTest
         var (_, enemy) = OneEnemy(1);
         var attributes = enemy.GetComponent<EnemyAttributes>();
         var animator = enemy.GetComponent<Animator>();
-        var diedWith = (GameObject)null;
+        GameObject diedWith = null;
         attributes.OnDieWithSelfDelegate += obj => diedWith = obj;
 
         enemy.ReceiveAttack(Hit(30, 1, ReactionType.Right) with { GenerateAnger = true });
